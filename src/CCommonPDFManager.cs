@@ -1,0 +1,327 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using PdfFileWriter;
+using System.Drawing;
+using System.Runtime.InteropServices;
+
+  /// <summary>
+  /// Holds one PDF document's fonts, page and contents, together with the row and group buffers
+  /// used while building a report.
+  /// </summary>
+  class CCommonPDFManager
+  {
+    PdfFont ArialNormal;
+    PdfFont ArialBold;
+    PdfFont ArialItalic;
+    PdfFont ArialBoldItalic;
+    PdfFont ArialUnicodeNormal;
+    PdfFont ArialUnicodeBold;
+    PdfFont ArialUnicodeItalic;
+    PdfFont ArialUnicodeBoldItalic;
+    PdfFont MSSansNormal;
+    PdfFont MSSansBold;
+    PdfFont MSSansItalic;
+    PdfFont MSSansBoldItalic;
+    PdfDocument Document;
+    PdfPage Page;
+    PdfContents Contents;
+
+    Color[] colors;
+
+    //Externed Sturcutre string and lists 
+    bool bGroup;
+    bool bNewGroup;
+    string strReport;
+    string strStartDate; 
+    string strEndDate;
+    string strCreationTime;
+    List<String> arrFilterCol;
+    List<String> arrFilterVal;
+    List<String> colList;
+    List<String> arrRow;
+    List<List<String>> arrRowlist;
+    List<List<List<string>>> arrGroup;
+    List<string> arrGrHeader;
+    List<List<String>> arrRGrHeaderlist;
+    stTableEvnt objTableEvnt;
+
+    //Counters
+    int count;
+    int gcount;
+    int iGrListCount;
+    int m_iLastFileCount;
+    string m_strLastGroupName;
+    uint iTotalBytes;
+    uint iMaxBytes;
+    List<string> tempGList;
+    int iGhcount;
+    int iGhcount2;
+
+    //Others
+    bool bRowSpit = false;
+    List<string> strSplit;
+    int nCol;
+
+    String m_strGUID;
+
+    //Add the logic for Adding group Names to list.
+    [return: MarshalAs(UnmanagedType.U1)]
+    public bool AddGroupNamesToList()
+    {
+      if (arrGrHeader.Count != 0)
+      { arrRGrHeaderlist.Add(arrGrHeader); arrGrHeader = new List<string>(); }
+      return true;
+    }
+
+    //Add the logic for Adding group data to list.
+    [return: MarshalAs(UnmanagedType.U1)]
+    public bool AddGroupData()
+    {
+      if (arrRowlist.Count != 0)
+      { arrGroup.Add(arrRowlist); arrRowlist = new List<List<String>>(); }
+      return true;
+    }
+
+    //This function is used to divide a string of long size into small sizes as specified
+    public List<string> SplitLegnthyString(string words, int lenght)
+    {
+      string strGstrc = "";
+      List<String> glist = new List<string>();
+      char[] spliter = new char[0];
+      // Splitting on a zero-length separator array splits on whitespace. A chunk exceeds lenght
+      // only when a single word is longer than lenght.
+      var gitem = words.Split(spliter);
+
+      strGstrc = "";
+      int iZcount = 0;
+      if (iZcount < gitem.Length)
+      {
+        do
+        {
+          if (strGstrc == "")
+          {
+            strGstrc = gitem[iZcount];
+          }
+          else
+          {
+            if (strGstrc.Length + gitem[iZcount].Length + 1 > lenght)
+            {
+              glist.Add(strGstrc);
+              strGstrc = gitem[iZcount];
+            }
+            else
+            {
+              strGstrc = strGstrc + " " + gitem[iZcount];
+            }
+          }
+          int iZcount1 = iZcount + 1;
+          iZcount = iZcount1;
+        } while (iZcount < gitem.Length);
+      }
+      // Unlike the stTableEvnt copy, this never returns an empty trailing chunk, so empty input
+      // gives an empty list.
+      if (strGstrc != "")
+      {
+        glist.Add(strGstrc);
+      }
+      return glist;
+    }
+
+    //This function is used to restrict the currently used pdf rows into maximum size possible
+    //to fit on the page rather then extedned to form extra page.
+    public int GetMaxRowStrLen(double Top)
+    {
+      int iMaxlen = 0;
+
+      //col+Top
+      if (colList.Count <= 2)
+        iMaxlen = 6400;
+      else if (colList.Count == 3)
+        iMaxlen = 4200;
+      else if (colList.Count == 4)
+        iMaxlen = 3100;
+      else if (colList.Count == 5)
+        iMaxlen = 2300;
+      else if (colList.Count <= 7)
+        iMaxlen = 1600;
+      else if (colList.Count == 8)
+        iMaxlen = 1500;
+      else if (colList.Count == 9)
+        iMaxlen = 1300;
+      else if (colList.Count == 10)
+        iMaxlen = 1200;
+      else if (colList.Count == 11)
+        iMaxlen = 1000;
+      else if (colList.Count == 12)
+        iMaxlen = 900;
+      else
+        iMaxlen = 500;
+
+      //strLen calc on the Y-Axis Position
+      if (Top < 14.7)
+      {
+        // Below 2 the budget is 0. For 13 or more columns at Top 3 the result is 500 - 1060 =
+        // -560, so callers can receive a negative value.
+        if (Top < 2)
+          iMaxlen = 0;
+        else if (Top <= 3)
+        {
+          if (colList.Count <= 5)
+            iMaxlen -= 1580;
+          else
+            iMaxlen -= 1060;
+        }
+        else if (Top <= 4)
+        {
+          if (colList.Count <= 5)
+            iMaxlen -= 1480;
+          else
+            iMaxlen -= 980;
+        }
+        else if (Top <= 5)
+        {
+          if (colList.Count <= 5)
+            iMaxlen -= 1360;
+          else
+            iMaxlen -= 890;
+        }
+        else if (Top <= 6)
+        {
+          if (colList.Count <= 5)
+            iMaxlen -= 1280;
+          else
+            iMaxlen -= 780;
+        }
+        else if (Top <= 7)
+        {
+          if (colList.Count <= 5)
+            iMaxlen -= 1200;
+          else
+            iMaxlen -= 720;
+        }
+        else if (Top <= 8)
+        {
+          if (colList.Count <= 5)
+            iMaxlen -= 900;
+          else
+            iMaxlen -= 660;
+        }
+        else if (Top <= 10)
+        {
+          if (colList.Count <= 5)
+            iMaxlen -= 800;
+          else
+            iMaxlen -= 600;
+        }
+        else if (Top <= 11)
+        {
+          if (colList.Count <= 5)
+            iMaxlen -= 700;
+          else
+            iMaxlen -= 500;
+        }
+        else if (Top <= 12)
+        {
+          if (colList.Count <= 5)
+            iMaxlen -= 600;
+          else
+            iMaxlen -= 400;
+        }
+        else if (Top <= 13)
+        {
+          if (colList.Count <= 5)
+            iMaxlen -= 400;
+          else
+            iMaxlen -= 200;
+        }
+        else if (Top <= 14)
+        {
+          if (colList.Count <= 5)
+            iMaxlen -= 300;
+          else
+            iMaxlen -= 150;
+        }
+        else
+        {
+          if (colList.Count <= 5)
+            iMaxlen -= 200;
+          else
+            iMaxlen -= 100;
+        }
+      }
+
+      return iMaxlen;
+    }  
+
+    public void AddPDFInfo()
+    {
+      PdfInfo Info = PdfInfo.CreatePdfInfo(Document);
+      Info.Title(strReport);
+      Info.Author("SysazoAuditor Suite");
+    }
+
+    public void DrawNorvirelLine(double YPos, double linewidth)
+    {
+      Contents.SetLineWidth(linewidth);
+
+      Color PurpleColor = Color.FromArgb(149, 93, 164);
+      Contents.SetColorNonStroking(PurpleColor);
+      Contents.DrawRectangle(0, YPos, 1.95, .04, PaintOp.Fill);
+
+      Color GreenColor = Color.FromArgb(47, 179, 104);
+      Contents.SetColorNonStroking(GreenColor);
+      Contents.DrawRectangle(1.95, YPos, 1.95, .04, PaintOp.Fill);
+
+      Color L_blueColor = Color.FromArgb(44, 153, 212);
+      Contents.SetColorNonStroking(L_blueColor);
+      Contents.DrawRectangle(3.90, YPos, 1.95, .04, PaintOp.Fill);
+
+      Color TealColor = Color.FromArgb(30, 184, 156);
+      Contents.SetColorNonStroking(TealColor);
+      Contents.DrawRectangle(5.85, YPos, 1.95, .04, PaintOp.Fill);
+
+      Color YellowColor = Color.FromArgb(250, 202, 91);
+      Contents.SetColorNonStroking(YellowColor);
+      Contents.DrawRectangle(7.80, YPos, 1.95, .04, PaintOp.Fill);
+
+      Color BrownColor = Color.FromArgb(186, 125, 83);
+      Contents.SetColorNonStroking(BrownColor);
+      Contents.DrawRectangle(9.75, YPos, 1.95, .04, PaintOp.Fill);
+    }
+    public void SetSysazoLogo(string strImagePath)
+    {
+      PdfImageControl imageControl = new PdfImageControl();
+      // Logo resolution here is 1000, against 500 in stTableEvnt, and the fit box is 1.2 instead
+      // of 1, so the logo is drawn larger.
+      imageControl.Resolution = 1000;
+      imageControl.ImageQuality = 100;
+      PdfImage img = new PdfImage(Document, strImagePath, imageControl);
+
+      PdfRectangle size = img.ImageSizePosition(1.2, 1.2, ContentAlignment.MiddleCenter);
+      Contents.DrawImage(img, .11, 16.2, size.Width, size.Height);
+    }
+    public void DefineFontResources()
+    {
+      string stdFontName = "Arial"; // Standard fonts are guaranteed to be embeddable... 
+      string uniFontName = "Arial Unicode MS"; // Non-standard fonts may not be embeddable... 
+      string msFontName = "Microsoft Sans Serif";
+
+      ArialNormal = PdfFont.CreatePdfFont(Document, stdFontName, FontStyle.Regular, true);
+      ArialBold = PdfFont.CreatePdfFont(Document, stdFontName, FontStyle.Bold, true);
+      ArialItalic = PdfFont.CreatePdfFont(Document, stdFontName, FontStyle.Italic, true);
+      ArialBoldItalic = PdfFont.CreatePdfFont(Document, stdFontName, FontStyle.Bold | FontStyle.Italic, true);
+
+      // The final argument false requests no embedding, unlike the Arial fonts above, which pass
+      // true.
+      ArialUnicodeNormal = PdfFont.CreatePdfFont(Document, uniFontName, FontStyle.Regular, false);
+      ArialUnicodeBold = PdfFont.CreatePdfFont(Document, uniFontName, FontStyle.Bold, false);
+      ArialUnicodeItalic = PdfFont.CreatePdfFont(Document, uniFontName, FontStyle.Italic, false);
+      ArialUnicodeBoldItalic = PdfFont.CreatePdfFont(Document, uniFontName, FontStyle.Bold | FontStyle.Italic, false);
+
+      MSSansNormal = PdfFont.CreatePdfFont(Document, msFontName, FontStyle.Regular, false);
+      MSSansBold = PdfFont.CreatePdfFont(Document, msFontName, FontStyle.Bold, false);
+      MSSansItalic = PdfFont.CreatePdfFont(Document, msFontName, FontStyle.Italic, false);
+      MSSansBoldItalic = PdfFont.CreatePdfFont(Document, msFontName, FontStyle.Bold | FontStyle.Italic, false);
+    }
+  }
