@@ -9,7 +9,7 @@ using System.Runtime.InteropServices;
   /// Holds one PDF document's fonts, page and contents, together with the row and group buffers
   /// used while building a report.
   /// </summary>
-  class CCommonPDFManager
+  public class CCommonPDFManager
   {
     PdfFont ArialNormal;
     PdfFont ArialBold;
@@ -64,6 +64,50 @@ using System.Runtime.InteropServices;
     int nCol;
 
     String m_strGUID;
+
+    //Creates the document of one report with its first page and empty buffers.
+    public CCommonPDFManager(string strReportName, string strFileName)
+    {
+      strReport = strReportName;
+      Document = new PdfDocument(11.7, 16.54, 72.0, strFileName);
+      Page = new PdfPage(Document);
+      Contents = new PdfContents(Page);
+      colList = new List<String>();
+      arrRow = new List<String>();
+      arrRowlist = new List<List<String>>();
+      arrGroup = new List<List<List<string>>>();
+      arrGrHeader = new List<string>();
+      arrRGrHeaderlist = new List<List<String>>();
+      objTableEvnt = new stTableEvnt();
+    }
+
+    //Add the logic for Adding a column name to list.
+    public void AddColumn(string strColName)
+    {
+      colList.Add(strColName);
+    }
+
+    //Add the logic for Adding a group name to the group header, which turns grouping on.
+    public void AddGroupName(string strGroupName)
+    {
+      arrGrHeader.Add(strGroupName);
+      bGroup = true;
+    }
+
+    //Add the logic for Adding a cell value to the row.
+    public void AddRowData(string strValue)
+    {
+      arrRow.Add(strValue);
+    }
+
+    //Add the logic for Adding the row to the row list.
+    [return: MarshalAs(UnmanagedType.U1)]
+    public bool AddRowToList()
+    {
+      if (arrRow.Count != 0)
+      { arrRowlist.Add(arrRow); arrRow = new List<String>(); }
+      return true;
+    }
 
     //Add the logic for Adding group Names to list.
     [return: MarshalAs(UnmanagedType.U1)]
@@ -323,5 +367,110 @@ using System.Runtime.InteropServices;
       MSSansBold = PdfFont.CreatePdfFont(Document, msFontName, FontStyle.Bold, false);
       MSSansItalic = PdfFont.CreatePdfFont(Document, msFontName, FontStyle.Italic, false);
       MSSansBoldItalic = PdfFont.CreatePdfFont(Document, msFontName, FontStyle.Bold | FontStyle.Italic, false);
+    }
+
+    //Draws the report table under the logo and line, with a heading row before each group's rows,
+    //and writes the file.
+    public void CreatePDF(string strImagePath)
+    {
+      AddRowToList();
+      AddGroupNamesToList();
+      AddGroupData();
+      DefineFontResources();
+      AddPDFInfo();
+      SetSysazoLogo(strImagePath);
+      DrawNorvirelLine(16.1, .01);
+
+      PdfTable Table = new PdfTable(Page, Contents, ArialNormal, 9);
+      Table.TableArea = new PdfRectangle(.03, .5, 11.65, 16);
+      nCol = colList.Count;
+      Table.SetColumnWidth(Enumerable.Repeat(1.0, nCol).ToArray());
+      for (int i = 0; i < nCol; i++)
+        Table.Header[i].Value = colList[i];
+
+      objTableEvnt.bGroup = bGroup;
+      objTableEvnt.arrRGrHeaderlist = arrRGrHeaderlist;
+      objTableEvnt.Initializest();
+      Table.TableEndEvent += objTableEvnt.ListTableEnd;
+      Table.CustomDrawCellEvent += objTableEvnt.CDrawCellEvent;
+
+      PdfTableStyle RowStyle = Table.Cell[0].Style;
+      PdfTableStyle HeadingStyle = Table.CellStyle;
+      HeadingStyle.RaiseCustomDrawCellEvent = true;
+
+      gcount = 0;
+      if (gcount < arrGroup.Count)
+      {
+        do
+        {
+          //The heading row is as tall as ListTableEnd's lines of this group's names.
+          if (bGroup)
+          {
+            int iLines = 0;
+            foreach (string strName in arrRGrHeaderlist[gcount])
+            {
+              string strLine = strName.Replace("\r", "").Replace("\n", "").Replace("\t", "");
+              iLines += strLine.Length > 170 ? objTableEvnt.SplitLegnthyString(strLine, 170).Count : 1;
+            }
+            HeadingStyle.MinHeight = .05 + iLines * (ArialUnicodeBold.LineSpacing(9) + .015 + .05);
+            Table.Cell[0].Style = HeadingStyle;
+            for (int i = 0; i < nCol; i++)
+              Table.Cell[i].Value = "";
+            DrawReportRow(ref Table, strImagePath);
+            Table.Cell[0].Style = RowStyle;
+          }
+
+          count = 0;
+          if (count < arrGroup[gcount].Count)
+          {
+            do
+            {
+              //A cell longer than the budget keeps its first chunk; the rest goes into following rows.
+              List<string> arrCells = arrGroup[gcount][count];
+              do
+              {
+                int iMaxLen = GetMaxRowStrLen(Table.RowTopPosition);
+                bRowSpit = false;
+                strSplit = new List<string>();
+                for (int i = 0; i < nCol; i++)
+                {
+                  string strCell = i < arrCells.Count ? arrCells[i] : "";
+                  strSplit.Add("");
+                  if (iMaxLen > 0 && strCell.Length > iMaxLen)
+                  {
+                    List<string> arrChunks = SplitLegnthyString(strCell, iMaxLen);
+                    if (arrChunks.Count > 0)
+                    {
+                      strCell = arrChunks[0];
+                      strSplit[i] = String.Join(" ", arrChunks.Skip(1));
+                      bRowSpit = bRowSpit || strSplit[i] != "";
+                    }
+                  }
+                  Table.Cell[i].Value = strCell;
+                }
+                DrawReportRow(ref Table, strImagePath);
+                arrCells = strSplit;
+              } while (bRowSpit);
+              count = count + 1;
+            } while (count < arrGroup[gcount].Count);
+          }
+          gcount = gcount + 1;
+        } while (gcount < arrGroup.Count);
+      }
+
+      Table.Close();
+      Document.CreateFile();
+    }
+
+    //Draws the table's row, and the logo and line on each new page it starts.
+    void DrawReportRow(ref PdfTable Table, string strImagePath)
+    {
+      int iPageCount = Document.PageCount;
+      Table.DrawRow();
+      if (Document.PageCount != iPageCount)
+      {
+        objTableEvnt.SetSysazoLogo(ref Table, strImagePath);
+        objTableEvnt.DrawNorvirelLine(ref Table, 16.1, .01);
+      }
     }
   }
