@@ -6,9 +6,14 @@ using UglyToad.PdfPig;
 using UglyToad.PdfPig.Content;
 using Xunit;
 
-  public class CCommonPDFManagerTests
+  public class CCommonPDFManagerTests : IDisposable
   {
     string strFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".pdf");
+
+    public void Dispose()
+    {
+      File.Delete(strFile);
+    }
 
     //Builds a report as a caller does: columns, then each group's names and rows.
     CCommonPDFManager NewReport(int iColumns, params (string[] arrNames, string[][] arrRows)[] arrGroups)
