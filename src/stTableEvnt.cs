@@ -132,6 +132,7 @@ using System.Runtime.InteropServices;
             Table.Contents.DrawText(.12, ref x1, pointcoards[0], 0, .015, 0.05, TextBoxJustify.FitToWidth, textBox, Table.Page);
 
             textBox.Terminate();
+            Table.Contents.RestoreGraphicsState();
 
             int cnt = count + 1;
             count = cnt;
@@ -143,6 +144,7 @@ using System.Runtime.InteropServices;
         // coordinates.
         arrCoardinates = new List<double[]>();
       }
+      Table.Contents.RestoreGraphicsState();
     }
 
 

@@ -233,6 +233,7 @@ namespace PdfFileWriter
   {
     internal XGraphics objGfx;
     XColor objFill = XColors.Black;
+    Stack<XColor> arrFillStack = new Stack<XColor>();
     double dLineWidth;
     double dScale;
     double dPageHeight;
@@ -254,7 +255,10 @@ namespace PdfFileWriter
       objFill = XColor.FromArgb(NonStrokingColor.A, NonStrokingColor.R, NonStrokingColor.G, NonStrokingColor.B);
     }
 
-    public void SaveGraphicsState() { objGfx.Save(); }
+    //The fill colour is part of the saved state, as in a PDF's q/Q.
+    public void SaveGraphicsState() { objGfx.Save(); arrFillStack.Push(objFill); }
+
+    public void RestoreGraphicsState() { objGfx.Restore(); objFill = arrFillStack.Pop(); }
 
     public void DrawRectangle(double OriginX, double OriginY, double Width, double Height, PaintOp PP)
     {
