@@ -137,7 +137,6 @@ using System.Runtime.InteropServices;
       // only when a single word is longer than lenght.
       var gitem = words.Split(spliter);
 
-      strGstrc = "";
       int iZcount = 0;
       if (iZcount < gitem.Length)
       {
@@ -159,8 +158,7 @@ using System.Runtime.InteropServices;
               strGstrc = strGstrc + " " + gitem[iZcount];
             }
           }
-          int iZcount1 = iZcount + 1;
-          iZcount = iZcount1;
+          iZcount = iZcount + 1;
         } while (iZcount < gitem.Length);
       }
       // Unlike the stTableEvnt copy, this never returns an empty trailing chunk, so empty input

@@ -40,9 +40,6 @@ using System.Runtime.InteropServices;
     //This event will fired at the last of the page when printing production wise data.
     public void ListTableEnd(PdfTable Table, double TableEndPos)
     {
-      bool bChecked = true;
-      int Page = Table.Document.PageCount;
-
       //Defining Fonts 
       PdfFont ArialUnicodeNormal = PdfFont.CreatePdfFont(Table.Document, "Arial unicode MS", FontStyle.Regular, false);
       PdfFont ArialUnicodeBold = PdfFont.CreatePdfFont(Table.Document, "Arial unicode MS", FontStyle.Bold, false);
@@ -63,7 +60,7 @@ using System.Runtime.InteropServices;
 
       // When grouping is off, recorded coordinates are never cleared here, so arrCoardinates keeps
       // growing across pages.
-      if (bGroup == bChecked)
+      if (bGroup)
       {
         var count = 0;
         if (count < arrCoardinates.Count)
@@ -102,17 +99,15 @@ using System.Runtime.InteropServices;
                 // unless a single word is longer, and each chunk goes on its own line.
                 if (iitem.Length > 170)
                 {
-                  List<string> splitgroup = new List<string>();
-                  splitgroup = SplitLegnthyString(iitem, 170);
+                  List<string> splitgroup = SplitLegnthyString(iitem, 170);
                   int count1 = 0;
                   if (count1 < splitgroup.Count)
                   {
                     do
                     {
                       Color iGgColndS = Color.FromArgb(51, 51, 51);
-                      textBox.AddText(ArialUnicodeBold, 9F, iGgColndS, splitgroup[count1] + "\n");
-                      int count11 = count1 + 1;
-                      count1 = count11;
+                      textBox.AddText(ArialUnicodeBold, 9, iGgColndS, splitgroup[count1] + "\n");
+                      count1 = count1 + 1;
                     } while (count1 < splitgroup.Count);
                   }
                 }
@@ -121,8 +116,7 @@ using System.Runtime.InteropServices;
                   Color iGgColnd = Color.FromArgb(51, 51, 51);
                   textBox.AddText(ArialUnicodeBold, 9, iGgColnd, iitem + "\n");
                 }
-                int i21 = i2 + 1;
-                i2 = i21;
+                i2 = i2 + 1;
               } while (i2 < arrRGrHeaderlist[gcount].Count);
             }
 
@@ -134,8 +128,7 @@ using System.Runtime.InteropServices;
             textBox.Terminate();
             Table.Contents.RestoreGraphicsState();
 
-            int cnt = count + 1;
-            count = cnt;
+            count = count + 1;
             gcount = gcount + 1;
           } while (count < arrCoardinates.Count);
         }
@@ -224,7 +217,6 @@ using System.Runtime.InteropServices;
       char[] spliter = new char[0];
       var gitem = words.Split(spliter);
 
-      strGstrc = "";
       int iZcount = 0;
       if (iZcount < gitem.Length)
       {
@@ -246,8 +238,7 @@ using System.Runtime.InteropServices;
               strGstrc = strGstrc + " " + gitem[iZcount];
             }
           }
-          int iZcount1 = iZcount + 1;
-          iZcount = iZcount1;
+          iZcount = iZcount + 1;
         } while (iZcount < gitem.Length);
       }
       // The final chunk is always added, even when empty, so an empty input returns one empty
