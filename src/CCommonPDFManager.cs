@@ -130,44 +130,44 @@ using System.Runtime.InteropServices;
     //This function is used to divide a string of long size into small sizes as specified
     public List<string> SplitLegnthyString(string words, int lenght)
     {
-      string strGstrc = "";
-      List<String> glist = new List<string>();
+      string strChunk = "";
+      List<String> arrChunks = new List<string>();
       char[] spliter = new char[0];
       // Splitting on a zero-length separator array splits on whitespace. A chunk exceeds lenght
       // only when a single word is longer than lenght.
-      var gitem = words.Split(spliter);
+      var arrWords = words.Split(spliter);
 
-      int iZcount = 0;
-      if (iZcount < gitem.Length)
+      int iWord = 0;
+      if (iWord < arrWords.Length)
       {
         do
         {
-          if (strGstrc == "")
+          if (strChunk == "")
           {
-            strGstrc = gitem[iZcount];
+            strChunk = arrWords[iWord];
           }
           else
           {
-            if (strGstrc.Length + gitem[iZcount].Length + 1 > lenght)
+            if (strChunk.Length + arrWords[iWord].Length + 1 > lenght)
             {
-              glist.Add(strGstrc);
-              strGstrc = gitem[iZcount];
+              arrChunks.Add(strChunk);
+              strChunk = arrWords[iWord];
             }
             else
             {
-              strGstrc = strGstrc + " " + gitem[iZcount];
+              strChunk = strChunk + " " + arrWords[iWord];
             }
           }
-          iZcount = iZcount + 1;
-        } while (iZcount < gitem.Length);
+          iWord = iWord + 1;
+        } while (iWord < arrWords.Length);
       }
       // Unlike the stTableEvnt copy, this never returns an empty trailing chunk, so empty input
       // gives an empty list.
-      if (strGstrc != "")
+      if (strChunk != "")
       {
-        glist.Add(strGstrc);
+        arrChunks.Add(strChunk);
       }
-      return glist;
+      return arrChunks;
     }
 
     //This function is used to restrict the currently used pdf rows into maximum size possible

@@ -81,43 +81,43 @@ using System.Runtime.InteropServices;
             // height reduced by 0.01 keep the row's border lines from being covered.
             Table.Contents.DrawRectangle(.03, pointcoards[0] + .005, 11.62, (pointcoards[2] - .01), PaintOp.Fill);
 
-            int i2 = 0;
+            int iName = 0;
             // Throws if more rows were recorded than heading lists remain, because gcount advances
             // once per coordinate entry.
-            string[] iheadArr = arrRGrHeaderlist[gcount].ToArray();
-            if (i2 < arrRGrHeaderlist[gcount].Count)
+            string[] arrNames = arrRGrHeaderlist[gcount].ToArray();
+            if (iName < arrRGrHeaderlist[gcount].Count)
             {
               do
               {
-                string iitem = iheadArr[i2];
+                string strName = arrNames[iName];
                 // Line breaks and tabs are removed so that the only line breaks come from the "\n"
                 // appended below.
-                iitem = iitem.Replace("\r", "");
-                iitem = iitem.Replace("\n", "");
-                iitem = iitem.Replace("\t", "");
+                strName = strName.Replace("\r", "");
+                strName = strName.Replace("\n", "");
+                strName = strName.Replace("\t", "");
                 // Headings longer than 170 characters are word-wrapped into chunks of at most 170,
                 // unless a single word is longer, and each chunk goes on its own line.
-                if (iitem.Length > 170)
+                if (strName.Length > 170)
                 {
-                  List<string> splitgroup = SplitLegnthyString(iitem, 170);
-                  int count1 = 0;
-                  if (count1 < splitgroup.Count)
+                  List<string> splitgroup = SplitLegnthyString(strName, 170);
+                  int iLine = 0;
+                  if (iLine < splitgroup.Count)
                   {
                     do
                     {
-                      Color iGgColndS = Color.FromArgb(51, 51, 51);
-                      textBox.AddText(ArialUnicodeBold, 9, iGgColndS, splitgroup[count1] + "\n");
-                      count1 = count1 + 1;
-                    } while (count1 < splitgroup.Count);
+                      Color HeadingColor = Color.FromArgb(51, 51, 51);
+                      textBox.AddText(ArialUnicodeBold, 9, HeadingColor, splitgroup[iLine] + "\n");
+                      iLine = iLine + 1;
+                    } while (iLine < splitgroup.Count);
                   }
                 }
                 else
                 {
-                  Color iGgColnd = Color.FromArgb(51, 51, 51);
-                  textBox.AddText(ArialUnicodeBold, 9, iGgColnd, iitem + "\n");
+                  Color HeadingColor = Color.FromArgb(51, 51, 51);
+                  textBox.AddText(ArialUnicodeBold, 9, HeadingColor, strName + "\n");
                 }
-                i2 = i2 + 1;
-              } while (i2 < arrRGrHeaderlist[gcount].Count);
+                iName = iName + 1;
+              } while (iName < arrRGrHeaderlist[gcount].Count);
             }
 
             // Text starts 0.05 below the row top. x1 is passed by ref, so DrawText updates it to
@@ -212,38 +212,38 @@ using System.Runtime.InteropServices;
     {
       // An empty separator array makes Split break on whitespace. Runs of spaces produce empty
       // items, and these restart a chunk.
-      string strGstrc = "";
-      List<String> glist = new List<string>();
+      string strChunk = "";
+      List<String> arrChunks = new List<string>();
       char[] spliter = new char[0];
-      var gitem = words.Split(spliter);
+      var arrWords = words.Split(spliter);
 
-      int iZcount = 0;
-      if (iZcount < gitem.Length)
+      int iWord = 0;
+      if (iWord < arrWords.Length)
       {
         do
         {
-          if (strGstrc == "")
+          if (strChunk == "")
           {
-            strGstrc = gitem[iZcount];
+            strChunk = arrWords[iWord];
           }
           else
           {
-            if (strGstrc.Length + gitem[iZcount].Length + 1 > lenght)
+            if (strChunk.Length + arrWords[iWord].Length + 1 > lenght)
             {
-              glist.Add(strGstrc);
-              strGstrc = gitem[iZcount];
+              arrChunks.Add(strChunk);
+              strChunk = arrWords[iWord];
             }
             else
             {
-              strGstrc = strGstrc + " " + gitem[iZcount];
+              strChunk = strChunk + " " + arrWords[iWord];
             }
           }
-          iZcount = iZcount + 1;
-        } while (iZcount < gitem.Length);
+          iWord = iWord + 1;
+        } while (iWord < arrWords.Length);
       }
       // The final chunk is always added, even when empty, so an empty input returns one empty
       // string. The version in CCommonPDFManager skips it.
-      glist.Add(strGstrc);
-      return glist;
+      arrChunks.Add(strChunk);
+      return arrChunks;
     }
   }
