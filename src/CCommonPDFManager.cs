@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using PdfFileWriter;
 using System.Drawing;
-using System.Runtime.InteropServices;
 
   /// <summary>
   /// Holds one PDF document's fonts, page and contents, together with the row and group buffers
@@ -101,7 +100,6 @@ using System.Runtime.InteropServices;
     }
 
     //Add the logic for Adding the row to the row list.
-    [return: MarshalAs(UnmanagedType.U1)]
     public bool AddRowToList()
     {
       if (arrRow.Count != 0)
@@ -110,7 +108,6 @@ using System.Runtime.InteropServices;
     }
 
     //Add the logic for Adding group Names to list.
-    [return: MarshalAs(UnmanagedType.U1)]
     public bool AddGroupNamesToList()
     {
       if (arrGrHeader.Count != 0)
@@ -119,7 +116,6 @@ using System.Runtime.InteropServices;
     }
 
     //Add the logic for Adding group data to list.
-    [return: MarshalAs(UnmanagedType.U1)]
     public bool AddGroupData()
     {
       if (arrRowlist.Count != 0)

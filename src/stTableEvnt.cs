@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using PdfFileWriter;
 using System.Drawing;
-using System.Runtime.InteropServices;
 
   /// <summary>
   /// Collects row geometry during table drawing and overlays wrapped group headings on those rows
@@ -147,7 +146,6 @@ using System.Runtime.InteropServices;
     /// <param name="Table">Pdf Table</param>
     /// <param name="Cell">Table cell reference</param>
     /// <returns>Always false</returns>
-    [return: MarshalAs(UnmanagedType.U1)]
     public bool CDrawCellEvent(PdfTable Table, PdfTableCell Cell)
     {
       // Called once per row, so every drawn row adds one entry and consumes one heading list in
