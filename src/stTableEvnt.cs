@@ -119,10 +119,10 @@ using System.Drawing;
               } while (iName < arrRGrHeaderlist[gcount].Count);
             }
 
-            // Text starts 0.05 below the row top. x1 is passed by ref, so DrawText updates it to
+            // Text starts 0.05 below the row top. dPosYTop is passed by ref, so DrawText updates it to
             // where the text stopped.
-            double x1 = pointcoards[1] - .05;
-            Table.Contents.DrawText(.12, ref x1, pointcoards[0], 0, .015, 0.05, TextBoxJustify.FitToWidth, textBox, Table.Page);
+            double dPosYTop = pointcoards[1] - .05;
+            Table.Contents.DrawText(.12, ref dPosYTop, pointcoards[0], 0, .015, 0.05, TextBoxJustify.FitToWidth, textBox, Table.Page);
 
             textBox.Terminate();
             Table.Contents.RestoreGraphicsState();
