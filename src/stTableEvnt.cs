@@ -119,8 +119,8 @@ using System.Drawing;
               } while (iName < arrRGrHeaderlist[gcount].Count);
             }
 
-            // Text starts 0.05 below the row top. dPosYTop is passed by ref, so DrawText updates it to
-            // where the text stopped.
+            // Text starts 0.05 below the row top. dPosYTop is passed by ref, so DrawText updates
+            // it to where the text stopped.
             double dPosYTop = pointcoards[1] - .05;
             Table.Contents.DrawText(.12, ref dPosYTop, pointcoards[0], 0, .015, 0.05, TextBoxJustify.FitToWidth, textBox, Table.Page);
 
